@@ -16,10 +16,10 @@ namespace Mivolin.Thumbnails
 			Height = height;
 		}
 
-		public MaxSizeAttribute(short size)
+		public MaxSizeAttribute(short maxWidth)
 		{
-			Width = size;
-			Height = size;
+			Width = maxWidth;
+			Height = maxWidth;
 		}
 	}
 }
