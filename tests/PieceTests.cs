@@ -23,7 +23,8 @@ namespace Mivolin.Thumbnails.Tests
 			var hidden = new Watermark { Visibility = ShowWatermark.Never, Text = "lost", MaxWidth = 9 };
 			var back = Read<Watermark>(hidden);
 
-			Assert.Equal((0, 0), (Write(hidden).Control, Write(hidden).Body.Length));
+			Assert.Equal(0, Write(hidden).Control);
+			Assert.Empty(Write(hidden).Body);
 			Assert.Equal((ShowWatermark.Never, null), (back.Visibility, back.Text));
 		}
 
