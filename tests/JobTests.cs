@@ -195,6 +195,19 @@ namespace Mivolin.Thumbnails.Tests
 			public MaxSize Size { get; set; }
 		}
 
+		[CompactSerializable]
+		public class GenericSample<T>
+		{
+			[CompactSerializableProperty(1)]
+			public ThumbnailSize Named { get; set; }
+
+			[CompactSerializableProperty(2)]
+			public short Count { get; set; }
+
+			[CompactSerializableProperty(3)]
+			public MaxSize Size { get; set; }
+		}
+
 		[Fact]
 		public void SerializerHandlesCallersOwnType()
 		{
@@ -204,6 +217,11 @@ namespace Mivolin.Thumbnails.Tests
 			Assert.Equal(new byte[] { 6, 2, 1, 2, 0, (byte)'a', (byte)'b' }, bytes);
 			var back = SerializationLogicGenerator.GetPopulateMethod<Sample>()(bytes, new Sample());
 			Assert.Equal(("ab", (short)258, ThumbnailSize.EditPic), (back.Name, back.Count, back.Size.ThumbnailSize));
+
+			// A generic type's setters are called too: a byte enum, a converter type and a nested value.
+			var generic = SerializationLogicGenerator.GetSerializationMethod<GenericSample<int>>()(new GenericSample<int> { Named = ThumbnailSize.MiniThumb, Count = 5, Size = new MaxSize(4, 3) });
+			var again = SerializationLogicGenerator.GetPopulateMethod<GenericSample<int>>()(generic, new GenericSample<int>());
+			Assert.Equal((ThumbnailSize.MiniThumb, (short)5, (short)3), (again.Named, again.Count, again.Size.ThumbnailHeight));
 		}
 
 		[Fact]

@@ -320,10 +320,10 @@ namespace Mivolin.Thumbnails.CodeGeneration
                     generator.Emit(OpCodes.Ldloc, valueObject);                    
                     generator.Emit(OpCodes.Ldloc, variableStoringByteController[propertyInfo]);
                     generator.Emit(OpCodes.Ldloc, enumrator);
-                    generator.EmitCall(OpCodes.Callvirt, typeof(ICompactSerializable).GetMethod("Populate"), new[] { typeof(byte), typeof(IEnumerator<byte>) });
+                    generator.EmitCall(OpCodes.Callvirt, typeof(ICompactSerializable).GetMethod("Populate"), null);
                     generator.Emit(OpCodes.Ldloc, resultObject);
                     generator.Emit(OpCodes.Ldloc, valueObject);                    
-                    generator.EmitCall(OpCodes.Callvirt, propertyInfo.GetSetMethod(), new[] { propertyInfo.PropertyType });
+                    generator.EmitCall(OpCodes.Callvirt, propertyInfo.GetSetMethod(), null);
                     generator.EndScope();
                 }
                 else if (propertyType == typeof(byte))
@@ -334,7 +334,7 @@ namespace Mivolin.Thumbnails.CodeGeneration
                     // whatever Current returns rather than an error.
                     generator.EnumeratorMoveNext(enumrator);
                     generator.EmitCall(OpCodes.Callvirt, typeof(IEnumerator<byte>).GetProperty("Current").GetGetMethod(), null);
-                    generator.EmitCall(OpCodes.Callvirt, propertyInfo.GetSetMethod(), new[] { propertyInfo.PropertyType });
+                    generator.EmitCall(OpCodes.Callvirt, propertyInfo.GetSetMethod(), null);
                 }
                 else if (supportedTypesByByteConverter.ContainsKey(propertyType))
                 {
@@ -343,7 +343,7 @@ namespace Mivolin.Thumbnails.CodeGeneration
                     // The converter reads its own bytes through the enumerator and moves it
                     // forward past them.
                     generator.EmitCall(OpCodes.Call, supportedTypesByByteConverter[propertyType], null);
-                    generator.EmitCall(OpCodes.Callvirt, propertyInfo.GetSetMethod(), new[] { propertyInfo.PropertyType });
+                    generator.EmitCall(OpCodes.Callvirt, propertyInfo.GetSetMethod(), null);
                 }
                 else
                 {
