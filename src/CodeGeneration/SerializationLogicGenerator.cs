@@ -79,7 +79,15 @@ namespace Mivolin.Thumbnails.CodeGeneration
                 {
                     throw new ArgumentException(string.Format("There is no any property marked for serialization with such group id ({0})", groupName));
                 }
-                return arg => SerializationToGroupMethods[type][groupName].Invoke(arg);
+                return arg =>
+                {
+                    Func<object, IEnumerable<byte>> method;
+                    lock (@lock)
+                    {
+                        method = SerializationToGroupMethods[type][groupName];
+                    }
+                    return method.Invoke(arg);
+                };
             }
         }
 
@@ -96,7 +104,15 @@ namespace Mivolin.Thumbnails.CodeGeneration
                 {
                     throw new ArgumentException(string.Format("There is no any property marked for serialization with such group id ({0})", groupName));
                 }
-                return (arg, obj) => (T)PopulateFromGroupMethods[type][groupName].Invoke(arg, obj);
+                return (arg, obj) =>
+                {
+                    Func<IEnumerable<byte>, object, object> method;
+                    lock (@lock)
+                    {
+                        method = PopulateFromGroupMethods[type][groupName];
+                    }
+                    return (T)method.Invoke(arg, obj);
+                };
             }
         }
 
