@@ -52,11 +52,11 @@ namespace Mivolin.Thumbnails
 				}
 
 				// Named sizes take their dimensions from a MaxSizeAttribute on the enum member; a
-				// member without one falls back to 50 by 50.
+				// member without one, or an undefined value, falls back to 50 by 50.
 				var attribs = (MaxSizeAttribute[])ThumbnailSize.GetType()
 													.GetField(ThumbnailSize.ToString())
-													.GetCustomAttributes(typeof(MaxSizeAttribute), false);
-				var attrib = attribs.Length == 0 ? new MaxSizeAttribute(50) : attribs[0];
+													?.GetCustomAttributes(typeof(MaxSizeAttribute), false);
+				var attrib = attribs == null || attribs.Length == 0 ? new MaxSizeAttribute(50) : attribs[0];
 
 				return new Size(attrib.Width, attrib.Height);
 			}
