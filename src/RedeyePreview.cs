@@ -17,14 +17,13 @@ namespace Mivolin.Thumbnails
 		}
 
 		/// <summary>
-		/// The count is masked to seven bits, so at most 127 points are kept; with 130 points only
-		/// the first 2 are written, as 130 &amp; 0x7f is 2.
+		/// The count is capped at 127, so at most the first 127 points are kept.
 		/// </summary>
-		byte ICompactSerializable.GetControlByte() => (byte)(Coordinates.Count & 0x7f);
+		byte ICompactSerializable.GetControlByte() => (byte)System.Math.Min(Coordinates.Count, 0x7f);
 
 		IEnumerable<byte> ICompactSerializable.GetBytes()
 		{
-			byte length = (byte)(Coordinates.Count & 0x7f);
+			byte length = (byte)System.Math.Min(Coordinates.Count, 0x7f);
 			for (int i = 0; i < length; i++)
 			{
 				var point = Coordinates[i];
