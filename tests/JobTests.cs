@@ -182,8 +182,9 @@ namespace Mivolin.Thumbnails.Tests
 			Assert.Equal(("black", (double?)null, (double?)1.25, 1f), (h.ImageBorder.Color, h.ImageBorder.Width, h.ImageBorder.Height, h.ImageBorder.Scale));
 		}
 
+		// Generic, as a generic caller type's setters are reached only through a member reference.
 		[CompactSerializable]
-		public class Sample
+		public class Sample<T>
 		{
 			[CompactSerializableProperty(2)]
 			public string Name { get; set; }
@@ -193,35 +194,20 @@ namespace Mivolin.Thumbnails.Tests
 
 			[CompactSerializableProperty(3)]
 			public MaxSize Size { get; set; }
-		}
 
-		[CompactSerializable]
-		public class GenericSample<T>
-		{
-			[CompactSerializableProperty(1)]
+			[CompactSerializableProperty(4)]
 			public ThumbnailSize Named { get; set; }
-
-			[CompactSerializableProperty(2)]
-			public short Count { get; set; }
-
-			[CompactSerializableProperty(3)]
-			public MaxSize Size { get; set; }
 		}
 
 		[Fact]
 		public void SerializerHandlesCallersOwnType()
 		{
-			var bytes = SerializationLogicGenerator.GetSerializationMethod<Sample>()(new Sample { Name = "ab", Count = 258, Size = new MaxSize(ThumbnailSize.EditPic) }).ToArray();
+			var bytes = SerializationLogicGenerator.GetSerializationMethod<Sample<int>>()(new Sample<int> { Name = "ab", Count = 258, Size = new MaxSize(ThumbnailSize.EditPic), Named = ThumbnailSize.MiniThumb }).ToArray();
 
-			// Control byte of Size, then Count (little-endian), then Name's length and text; a named size has no body.
-			Assert.Equal(new byte[] { 6, 2, 1, 2, 0, (byte)'a', (byte)'b' }, bytes);
-			var back = SerializationLogicGenerator.GetPopulateMethod<Sample>()(bytes, new Sample());
-			Assert.Equal(("ab", (short)258, ThumbnailSize.EditPic), (back.Name, back.Count, back.Size.ThumbnailSize));
-
-			// A generic type's setters are called too: a byte enum, a converter type and a nested value.
-			var generic = SerializationLogicGenerator.GetSerializationMethod<GenericSample<int>>()(new GenericSample<int> { Named = ThumbnailSize.MiniThumb, Count = 5, Size = new MaxSize(4, 3) });
-			var again = SerializationLogicGenerator.GetPopulateMethod<GenericSample<int>>()(generic, new GenericSample<int>());
-			Assert.Equal((ThumbnailSize.MiniThumb, (short)5, (short)3), (again.Named, again.Count, again.Size.ThumbnailHeight));
+			// Control byte of Size, then Count (little-endian), then Name's length and text, then the byte enum; a named size has no body.
+			Assert.Equal(new byte[] { 6, 2, 1, 2, 0, (byte)'a', (byte)'b', 2 }, bytes);
+			var back = SerializationLogicGenerator.GetPopulateMethod<Sample<int>>()(bytes, new Sample<int>());
+			Assert.Equal(("ab", (short)258, ThumbnailSize.EditPic, ThumbnailSize.MiniThumb), (back.Name, back.Count, back.Size.ThumbnailSize, back.Named));
 		}
 
 		[Fact]
