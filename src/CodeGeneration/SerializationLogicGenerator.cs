@@ -227,7 +227,7 @@ namespace Mivolin.Thumbnails.CodeGeneration
             
             var supportedTypesByByteConverter = ListOfSupportedTypesByByteConverter();
 
-            var methodBuilder = typeBuilder.DefineMethod(serializationMethodName, MethodAttributes.FamANDAssem | MethodAttributes.Family | MethodAttributes.Static | MethodAttributes.HideBySig);
+            var methodBuilder = typeBuilder.DefineMethod(serializationMethodName, MethodAttributes.Public | MethodAttributes.Static | MethodAttributes.HideBySig);
             methodBuilder.SetParameters(argumentType);
             methodBuilder.SetReturnType(resultType);
             var generator = methodBuilder.GetILGenerator();
@@ -299,7 +299,7 @@ namespace Mivolin.Thumbnails.CodeGeneration
 
             var supportedTypesByByteConverter = ListOfSupportedTypesByByteConverterReversed();
 
-            var methodBuilder = typeBuilder.DefineMethod(deserealizationMethodName, MethodAttributes.FamANDAssem | MethodAttributes.Family | MethodAttributes.Static | MethodAttributes.HideBySig);
+            var methodBuilder = typeBuilder.DefineMethod(deserealizationMethodName, MethodAttributes.Public | MethodAttributes.Static | MethodAttributes.HideBySig);
             methodBuilder.SetParameters(sourceType, objectType);
             methodBuilder.SetReturnType(objectType);
             var generator = methodBuilder.GetILGenerator();
