@@ -24,7 +24,7 @@ namespace Mivolin.Thumbnails
         {
             // When Visibility is 0, nothing is written, so the Text and style settings are lost on
             // the way through a code.
-            if ((byte)Visibility == 0)
+            if (Visibility == ShowWatermark.Never)
                 yield break;
             yield return Transparecncy;
             yield return (byte)Position;
@@ -40,7 +40,7 @@ namespace Mivolin.Thumbnails
         {
             // Visibility is always restored from the control byte, even when no body follows.
             Visibility = (ShowWatermark)controlByte;
-            if ((byte)Visibility == 0)
+            if (Visibility == ShowWatermark.Never)
                 return;
             Transparecncy = ByteConverter.GetByte(bytes);
             Position = (Position)ByteConverter.GetByte(bytes);
