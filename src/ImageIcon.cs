@@ -21,9 +21,8 @@ namespace Mivolin.Thumbnails
 
 		void ICompactSerializable.Populate(byte controlByte, IEnumerator<byte> bytes)
 		{
-			var val = controlByte;
-			Icon = (Icon)(byte)(val & 0x0f);
-			Grid = (Grid)(byte)((val & 0xf0) >> 4);
+			Icon = (Icon)(controlByte & 0x0f);
+			Grid = (Grid)((controlByte & 0xf0) >> 4);
 		}
 	}
 }
