@@ -23,7 +23,7 @@ namespace Mivolin.Thumbnails
 
 		IEnumerable<byte> ICompactSerializable.GetBytes()
 		{
-			byte length = (byte)System.Math.Min(Coordinates.Count, 0x7f);
+			byte length = ((ICompactSerializable)this).GetControlByte();
 			for (int i = 0; i < length; i++)
 			{
 				var point = Coordinates[i];
